@@ -1,0 +1,12 @@
+namespace Chronos
+{
+    public enum MessageType
+    {
+        /// <summary>
+        /// How a chat row is displayed.
+        /// </summary>
+        IncomingText,
+        OutgoingText,
+        Header
+    }
+}

@@ -1,0 +1,17 @@
+namespace Chronos
+{
+    #region types
+    /// <summary>
+    /// Kinds of logged time.
+    /// </summary>
+    public enum TaskType { Work, Sick, Holiday }
+
+    /// <summary>
+    /// Position of an agenda block where blocks overlap.
+    /// </summary>
+    public enum Overlapping
+    {
+        None, Left, Center, Right, HalfLeft, HalfRight
+    }
+    #endregion
+}
