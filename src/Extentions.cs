@@ -31,7 +31,7 @@ namespace  Chronos
             return date.ToString(Helpers.DateTimeFormat, System.Globalization.CultureInfo.CurrentCulture);
         }
 
-        public static DateTime ToLocalDate(this string dateString, IPlatformHelper plHelper)
+        public static DateTime ToLocalDate(this string dateString, IPlatformHelper plHelper = null)
         {
            return DateTime.ParseExact(dateString, new string[] { Helpers.DateTimeFormat,Helpers.DateFormat},
                 System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);

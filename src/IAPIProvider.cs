@@ -23,7 +23,7 @@ namespace Chronos
         /// <param name="url">URL to use as endpoint.</param>
         /// <param name="body">Body-data (JSON object) which must be sended to the endpoint.</param>
         /// <returns>An entity of the expected type (or null in case of an error).</returns>
-        TResultObject Post<TResultObject>(string url, string body) where TResultObject : class, new();
+        TResultObject Post<TResultObject>(string url, string body = "") where TResultObject : class, new();
 
         /// <summary>
         /// Uploads a file to the passed URL.

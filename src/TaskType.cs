@@ -4,7 +4,7 @@ namespace Chronos
     /// <summary>
     /// Kinds of logged time.
     /// </summary>
-    public enum TaskType { Work, Sick, Holiday }
+    public enum TaskType { Work, Sick, Holiday, Unknown }
 
     /// <summary>
     /// Position of an agenda block where blocks overlap.
