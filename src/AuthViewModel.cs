@@ -43,8 +43,8 @@ namespace Chronos
 
         public void LogOut()
         {
-            _authService.LogOut();
             _synnService.FillAndRegisterFCMToken(true);
+            _authService.LogOut();
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Chronos
         public string JobType { get; set; }
         public string TaskDescription { get; set; }
         public string TaskType { get; set; }
+        public string Location { get; set; }
     }
 
     public class Customer

@@ -53,7 +53,7 @@ namespace Chronos {
         }
 
         /// <summary>
-        /// First throws when no Job row has this task and job pair.
+        /// Null when no Job row has this task and job pair.
         /// </summary>
         public TimeLogModel GetTaskById(int taskId, int jobId) {
             string query = string.Format(@"Select 
@@ -65,7 +65,7 @@ namespace Chronos {
                                 j.TaskType
                            from Job j 
                            where j.TaskID={0} and j.JobID={1}", taskId, jobId);
-            return _database.Query<TimeLogModel>(query).First();
+            return _database.Query<TimeLogModel>(query).FirstOrDefault();
         }
 
         public int SaveTask(TimeLogModel log) {
@@ -111,8 +111,7 @@ namespace Chronos {
         }
 
         /// <summary>
-        /// The left join keeps the log even when its job row is gone; Last throws if no log has
-        /// this ID.
+        /// The left join keeps the log even when its job row is gone; null if no log has this ID.
         /// </summary>
         public TimeLogModel GetTask(int logId) {
             var query = string.Format(@"Select 
@@ -126,7 +125,7 @@ namespace Chronos {
                            Left join Job j on tm.TaskID=j.TaskID and tm.JobID=j.JobID
                            where tm.ID={0}", logId);
 
-            return _database.Query<TimeLogModel>(query).Last();
+            return _database.Query<TimeLogModel>(query).LastOrDefault();
         }
 
         /// <summary>
@@ -173,12 +172,10 @@ namespace Chronos {
         }
 
         /// <summary>
-        /// First throws when the table is empty.
+        /// The running timer is the newest log with no EndDate; null when none is open.
         /// </summary>
         public TimeLogModel GetCurretnTaskIfAny() {
-            var list = _database.Query<TimeLogModel>("Select * from TimeLogModel").ToList();
-            var isRunning = list.First();
-            return isRunning;
+            return _database.Query<TimeLogModel>("Select * from TimeLogModel where EndDate is null order by ID desc").FirstOrDefault();
         }
 
         public bool UnsyncedTasksExists() {

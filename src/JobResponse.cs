@@ -33,5 +33,8 @@ namespace Chronos {
         [JsonProperty("taskType")]
         public string TaskType { get; set;}
 
+        [JsonProperty("location")]
+        public string Location { get; set;}
+
     }
 }

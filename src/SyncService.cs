@@ -286,7 +286,8 @@ namespace Chronos
 						CustomerID = j.CustomerID,
 						JobDescription = j.JobDescription,
 						JobID = j.JobID,
-						JobType = j.JobType
+						JobType = j.JobType,
+						Location = j.Location
 					});
 					_db.InsertAll(list, true);
 				}
@@ -713,7 +714,6 @@ namespace Chronos
 		private string GetUrlForLocation(LocationDTO location)
 		{
 			string url = GetUrlWithTokenAndVersion("http://svc.example/tau/sendLocation.asp")
-				+ "?authkey=" + _AuthToken
 				+ $"&TimeStamp={location.TimeStamp}&Latitude={location.Latitude}&Longitude={location.Longitude}";
 			return url;
 		}

@@ -41,7 +41,7 @@ namespace Chronos
         }
         /// <summary>
         /// Order matters: the task is saved, then sent, then read back to get the ExternalID that
-        /// the queued photos need. Nothing is removed from imagesToUpload after they are uploaded.
+        /// the queued photos need. The queue is emptied once they are uploaded.
         /// </summary>
         public int SaveModel()
         {
@@ -56,6 +56,7 @@ namespace Chronos
             if (imagesToUpload.Count() > 0)
             {
                 UploadImages(taskID, data.ExternalID);
+                imagesToUpload.Clear();
             }
             return taskID;
         }
