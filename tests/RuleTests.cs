@@ -1,17 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Chronos.Tests
 {
+    /// <summary>
+    /// The rules, branches and error paths the jobs rest on.
+    /// </summary>
     public class RuleTests
     {
+        static readonly DateTime Day = new DateTime(2026, 3, 5);
+
+        static Agenda Entry(double begin, double end)
+        {
+            return new Agenda { DateBegin = Day.AddHours(begin), DateEnd = Day.AddHours(end) };
+        }
+
         [Fact]
-        public void ToEnumMapsTheServerTaskTypes()
+        public void Conversions()
         {
             Assert.Equal(TaskType.Sick, "sickleave".ToEnum());
             Assert.Equal(TaskType.Holiday, "vacation".ToEnum());
             Assert.Equal(TaskType.Work, "work".ToEnum());
             Assert.Equal(TaskType.Unknown, "overtime".ToEnum());
             Assert.Equal(TaskType.Unknown, "".ToEnum());
+
+            Assert.Equal("de-DE", Languages.de.ToLanguageCode());
+            Assert.True(((List<object>)null).IsNullOrEmpty());
+            Assert.True(new List<object>().IsNullOrEmpty());
+            Assert.False(new List<object> { 1 }.IsNullOrEmpty());
+
+            var date = Day.AddHours(13.5);
+            Assert.Equal("05.03.2026 13:30:00", date.ToUtcDateString(null));
+            Assert.Equal(date, "05.03.2026 13:30:00".ToLocalDate());
+            Assert.Equal(Day, "05.03.2026".ToLocalDate());
+        }
+
+        [Fact]
+        public void OverlappingAgendasAreSetSideBySide()
+        {
+            var lone = new List<Agenda> { Entry(8, 9), Entry(10, 11) };
+            Assert.Equal(new[] { 8, 10 }, lone.GetOverlappingGroups().Keys);
+            lone.SetOverlappingStatus();
+            Assert.All(lone, a => Assert.Equal(Overlapping.None, a.Overlapping));
+
+            var sameStart = new List<Agenda> { Entry(8, 10), Entry(8, 9) };
+            Assert.Equal(sameStart, sameStart.GetOverlappingGroups()[8]);
+            sameStart.SetOverlappingStatus();
+            Assert.Equal(new Overlapping?[] { Overlapping.HalfLeft, Overlapping.HalfRight }, sameStart.Select(a => a.Overlapping));
+
+            var chained = new List<Agenda> { Entry(8, 10), Entry(9, 11), Entry(10.5, 12) };
+            Assert.Equal(chained, chained.GetOverlappingGroups().Single().Value);
+            chained.SetOverlappingStatus();
+            Assert.Equal(new Overlapping?[] { Overlapping.Left, Overlapping.Center, Overlapping.Right }, chained.Select(a => a.Overlapping));
+        }
+
+        [Fact]
+        public void TasksAndAgendasOfOneDay()
+        {
+            using (var s = new Stage())
+            {
+                foreach (var hours in new[] { -0.5, 0, 23.5, 24 })
+                {
+                    s.Service.SaveTask(new TimeLogModel { StartDate = Day.AddHours(hours - 1), EndDate = Day.AddHours(hours) });
+                    s.App.Database.Insert(Entry(hours, hours + 1));
+                }
+                Assert.Equal(new DateTime?[] { Day.AddHours(23.5), Day }, s.Service.GetTasks(Day).Select(l => l.EndDate));
+                Assert.Equal(new[] { Day, Day.AddHours(23.5) }, s.Service.GetAgendas(Day).Select(a => a.DateBegin));
+                Assert.Equal(4, s.Service.GetAgendas().Count);
+            }
+        }
+
+        [Fact]
+        public void ActivitiesFromTheServerAreMerged()
+        {
+            using (var s = new Stage())
+            {
+                var known = new TimeLogModel { JobID = 100, TaskID = 1, StartDate = DateTime.Today.AddHours(6), EndDate = DateTime.Today.AddHours(7) };
+                s.Service.SaveTask(known);
+                var sync = s.Sync();
+                sync.SendActivities(known.ID);
+                s.Server.Activities.Last().Note = "changed on the server";
+
+                Assert.Equal("", sync.GetActivities());
+                Assert.Equal("changed on the server", s.Service.GetTask(known.ID).Note);
+                var added = s.App.Database.Table<TimeLogModel>().Single(l => l.ID != known.ID);
+                Assert.Equal(("First coat", 1, true), (added.Note, added.ExternalID, added.IsSynced));
+
+                s.Service.SaveTask(new TimeLogModel { JobID = 100, TaskID = 1, StartDate = DateTime.Now });
+                Assert.Equal("Please Finish Current Task To Refresh Data", sync.GetActivities());
+            }
+        }
+
+        [Fact]
+        public void RefusalsAreReportedAndKeptForLater()
+        {
+            using (var s = new Stage())
+            {
+                var log = new TimeLogModel { JobID = 9, TaskID = 9, StartDate = DateTime.Now.AddHours(-1), EndDate = DateTime.Now };
+                s.Service.SaveTask(log);
+                var sync = new SyncViewModel(s.Service, s.Sync());
+                sync.SyncData(Languages.fr);
+                Assert.Equal("Unknown job and task", sync.DisplayText);
+                Assert.Equal(log.ID, sync.FillData().Single().ID);
+
+                var timer = new TimeLogViewModel(s.Service, s.Sync(), s.Device);
+                timer.Model = log;
+                log.ExternalID = 999;
+                Assert.Null(timer.UploadImage(Stage.Photo));
+                Assert.Empty(s.Server.Photos);
+                Assert.False(timer.TaskMedia.Single().IsSynced);
+            }
+        }
+
+        [Fact]
+        public void WithTheServerStoppedCallersSeeTheFailure()
+        {
+            using (var s = new Stage())
+            {
+                Assert.True(s.Sync().SyncContent());
+                s.StopServer();
+                Assert.False(new AuthViewModel(s.App.AuthService, s.Service, s.Sync()).ValidateUserID("1001"));
+                Assert.Equal("Erreur de synchronisation", new MapViewModel(s.Service, s.Sync()).SendLocation(new LocationDTO { TimeStamp = DateTime.Now.ToString(Helpers.DateTimeFormat) }));
+            }
         }
     }
 }
