@@ -351,9 +351,8 @@ namespace Chronos.Stubs
 
         IResult GetContent(IQueryCollection query)
         {
-            _seed.Texts.TryGetValue(query["language"].ToString(), out var texts);
             var since = DateTime.TryParseExact(query["timestamp"], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : DateTime.MinValue;
-            var changed = _textsUpdated >= since ? texts ?? new Dictionary<string, string>() : new Dictionary<string, string>();
+            var changed = _textsUpdated >= since && _seed.Texts.TryGetValue(query["language"].ToString(), out var texts) ? texts : new Dictionary<string, string>();
             return Results.Json(new { ActivityEdit = _seed.ActivityEdit, Content = changed.Select(t => new { Name = t.Key, t.Value, Updated = Format(_textsUpdated) }) });
         }
 
