@@ -213,11 +213,11 @@ namespace Chronos.Stubs
                     case "getJobV3.asp":
                         return Results.Json(new { jobs = Pairs().Select(p => new { jobID = p.job.Id, customerID = p.customer.Id, customer = p.customer.Name, job = p.job.Name, jobType = p.job.Type, taskID = p.task.Id, task = p.task.Name, taskType = p.task.Type, location = p.job.Location }) });
                     case "getAgenda.asp":
-                        return Results.Json(new { Agenda = _seed.Agenda.Where(a => a.User == user.Id).Select(a => new { datebegin = Format(At(a.Day, a.Begin)), dateend = Format(At(a.Day, a.End)), jobID = a.Job, job = FindPair(a.Job, a.Task).job?.Name, taskID = a.Task, task = FindPair(a.Job, a.Task).task?.Name, description = a.Text }) });
+                        return Results.Json(new { Agenda = from a in _seed.Agenda where a.User == user.Id let p = FindPair(a.Job, a.Task) select new { datebegin = Format(At(a.Day, a.Begin)), dateend = Format(At(a.Day, a.End)), jobID = a.Job, job = p.job?.Name, taskID = a.Task, task = p.task?.Name, description = a.Text } });
                     case "sendActivityV3.asp":
                         return SendActivity(context, query, user);
                     case "getActivityV3.asp":
-                        return Results.Json(new { Activity = Activities.Where(a => a.UserId == user.Id).Select(a => new { ActivityID = a.Id, JobID = a.JobId, TaskID = a.TaskId, task = FindPair(a.JobId, a.TaskId).task?.Name, job = FindPair(a.JobId, a.TaskId).job?.Name, LockStatus = 0, a.Note, DateBegin = Format(a.Begin), DateEnd = Format(a.End), a.LatitudeBegin, a.LongitudeBegin }) });
+                        return Results.Json(new { Activity = from a in Activities where a.UserId == user.Id let p = FindPair(a.JobId, a.TaskId) select new { ActivityID = a.Id, JobID = a.JobId, TaskID = a.TaskId, task = p.task?.Name, job = p.job?.Name, LockStatus = 0, a.Note, DateBegin = Format(a.Begin), DateEnd = Format(a.End), a.LatitudeBegin, a.LongitudeBegin } });
                     case "sendActivityMedia.asp":
                         return SendPhoto(context, query, form, user);
                     case "getActivityMedia.asp":
@@ -360,16 +360,19 @@ namespace Chronos.Stubs
         {
             return Results.Json(new
             {
-                Message = Messages.Where(m => m.SenderId == userId || m.RecipientId == null || m.RecipientId == userId).Select(m => new
-                {
-                    MessageID = m.Id,
-                    SenderID = m.SenderId,
-                    RecipientID = m.RecipientId,
-                    DateSend = Format(m.DateSend),
-                    DateRead = "",
-                    m.Content,
-                    SenderFullName = FindUser(m.SenderId)?.FirstName + " " + FindUser(m.SenderId)?.LastName
-                })
+                Message = from m in Messages
+                          where m.SenderId == userId || m.RecipientId == null || m.RecipientId == userId
+                          let sender = FindUser(m.SenderId)
+                          select new
+                          {
+                              MessageID = m.Id,
+                              SenderID = m.SenderId,
+                              RecipientID = m.RecipientId,
+                              DateSend = Format(m.DateSend),
+                              DateRead = "",
+                              m.Content,
+                              SenderFullName = sender?.FirstName + " " + sender?.LastName
+                          }
             });
         }
     }
