@@ -621,8 +621,11 @@ namespace Chronos
 				foreach (var item in mess)
 				{
 					int id = SendMessage(item);
-					item.ExternalID = id;
-					_db.Update(item);
+					if (id > 0)
+					{
+						item.ExternalID = id;
+						_db.Update(item);
+					}
 				}
 			}
 		}

@@ -237,9 +237,11 @@ namespace Chronos.Tests
                 messages.RemoveNotificationCount();
                 Assert.Equal(0, s.Service.GetNotificationCount());
 
+                s.SignIn(1002);
+                new MessageViewModel(s.Service, s.Sync()).SendMessage(new Message { Content = "Need more tiles.", SenderID = 1002, DateSend = DateTime.Now, CreateDate = DateTime.Now });
                 s.SignIn(1003);
-                var conversation = new MessageViewModel(s.Service, s.Sync()).GetMessagesForAdmin(1002);
-                Assert.Equal(new[] { "The office is closed on Friday.", "Shop front done.", "Ladder is here." }, conversation.Where(m => !m.IsHeader).Select(m => m.Content));
+                var conversation = new MessageViewModel(s.Service, s.Sync()).GetMessagesForAdmin(1001);
+                Assert.Equal(new[] { "Please bring the ladder tomorrow.", "The office is closed on Friday.", "Shop front done.", "Ladder is here." }, conversation.Where(m => !m.IsHeader).Select(m => m.Content));
             }
         }
 

@@ -123,6 +123,10 @@ namespace Chronos.Tests
                 s.StopServer();
                 Assert.False(new AuthViewModel(s.App.AuthService, s.Service, s.Sync()).ValidateUserID("1001"));
                 Assert.Equal("Erreur de synchronisation", new MapViewModel(s.Service, s.Sync()).SendLocation(new LocationDTO { TimeStamp = DateTime.Now.ToString(Helpers.DateTimeFormat) }));
+                var unsent = new Message { Content = "Sent offline.", DateSend = DateTime.Now, CreateDate = DateTime.Now };
+                s.Service.SaveMessage(unsent);
+                s.Sync().SyncMessages(out _);
+                Assert.Equal(0, s.Service.GetMessages().Single(m => m.ID == unsent.ID).ExternalID);
             }
         }
     }

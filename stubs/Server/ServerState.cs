@@ -356,13 +356,17 @@ namespace Chronos.Stubs
             return Results.Json(new { ActivityEdit = _seed.ActivityEdit, Content = changed.Select(t => new { Name = t.Key, t.Value, Updated = Format(_textsUpdated) }) });
         }
 
+        /// <summary>
+        /// A user's messages: those they sent, those addressed to them, and an admin's with no
+        /// recipient. A worker's message carries no recipient and goes to the office.
+        /// </summary>
         IResult MessagesOf(int userId)
         {
             return Results.Json(new
             {
                 Message = from m in Messages
-                          where m.SenderId == userId || m.RecipientId == null || m.RecipientId == userId
                           let sender = FindUser(m.SenderId)
+                          where m.SenderId == userId || m.RecipientId == userId || (m.RecipientId == null && sender?.Role == 255)
                           select new
                           {
                               MessageID = m.Id,
