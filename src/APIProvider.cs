@@ -24,8 +24,12 @@ namespace Chronos
                 try
                 {
 
-                    url = WebUtility.UrlEncode(url);
-                    var response = _httpClient.GetAsync(url).Result;
+                    url = new Uri(url).AbsoluteUri;
+                    var request = new HttpRequestMessage(HttpMethod.Get, url);
+                    if (headers != null)
+                        foreach (var header in headers)
+                            request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                    var response = _httpClient.SendAsync(request).Result;
                     if (response !=null && response.StatusCode ==System.Net.HttpStatusCode.GatewayTimeout)
                     {
                         throw new Exception("Network is unreachable");
@@ -150,7 +154,9 @@ namespace Chronos
                 for (int i = 1; i <= 3; i++)
                 {
 
-                    var resp = _httpClient.PostAsync(url, mpContent).Result;
+                    HttpResponseMessage resp;
+                    lock (_httpClient)
+                        resp = _httpClient.PostAsync(url, mpContent).Result;
                     if (resp != null)
                     {
                         response = resp;

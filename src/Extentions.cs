@@ -28,7 +28,7 @@ namespace  Chronos
 
         public static string ToUtcDateString(this DateTime date, IPlatformHelper plHelper)
         {
-            return date.ToString(Helpers.DateTimeFormat, System.Globalization.CultureInfo.CurrentCulture);
+            return date.ToString(Helpers.DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static DateTime ToLocalDate(this string dateString, IPlatformHelper plHelper = null)
@@ -80,17 +80,17 @@ namespace  Chronos
 
                     if (overlapLeft == null && same == null && overlapRight == null)
                     {
-                        dim.Add(agenda.DateBegin.Hour, new List<Agenda>() { agenda });
+                        AddToHour(dim, agenda.DateBegin.Hour, new List<Agenda>() { agenda });
                     }
                     else if (same != null && overlapRight == null)
                     {
                         var overlapSame = agendas.FirstOrDefault(x => same.DateBegin < x.DateBegin && same.DateEnd > x.DateBegin);
                         if (overlapSame != null)
                         {
-                            dim.Add(agenda.DateBegin.Hour, new List<Agenda>() { agenda, same, overlapSame });
+                            AddToHour(dim, agenda.DateBegin.Hour, new List<Agenda>() { agenda, same, overlapSame });
                         }else
                         {
-                            dim.Add(agenda.DateBegin.Hour, new List<Agenda>() { agenda, same });
+                            AddToHour(dim, agenda.DateBegin.Hour, new List<Agenda>() { agenda, same });
                         }
                     }
                     else if (same == null && overlapRight != null) {
@@ -99,10 +99,10 @@ namespace  Chronos
                         var right = agendas.FirstOrDefault(x => overlapRight.DateBegin < x.DateBegin && overlapRight.DateEnd > x.DateBegin);
                         if (right != null)
                         {
-                            dim.Add(agenda.DateBegin.Hour, new List<Agenda>() { agenda, overlapRight, right });
+                            AddToHour(dim, agenda.DateBegin.Hour, new List<Agenda>() { agenda, overlapRight, right });
                         }else
                         {
-                            dim.Add(agenda.DateBegin.Hour, new List<Agenda>() { agenda, overlapRight});
+                            AddToHour(dim, agenda.DateBegin.Hour, new List<Agenda>() { agenda, overlapRight});
                         }
 
 
@@ -113,6 +113,18 @@ namespace  Chronos
             }
 
             return dim;
+        }
+
+        /// <summary>
+        /// Groups that begin in the same hour share its entry, so two separate agendas in one hour
+        /// don't take the same key twice.
+        /// </summary>
+        static void AddToHour(Dictionary<int, List<Agenda>> dim, int hour, List<Agenda> group)
+        {
+            if (dim.ContainsKey(hour))
+                dim[hour].AddRange(group);
+            else
+                dim.Add(hour, group);
         }
 
         public static void SetOverlappingStatus(this List<Agenda> agendas)

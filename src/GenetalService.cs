@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Chronos {
     /// <summary>
@@ -48,7 +49,7 @@ namespace Chronos {
         /// calendar day, e.g. 2024-03-05 matches any time that day.
         /// </summary>
         public List<Agenda> GetAgendas(DateTime? date = null) {
-            var dateQuery = date != null ? "where date(DateBegin) = '" + ((DateTime)date).ToString("yyyy-MM-dd") + "'" : "";
+            var dateQuery = date != null ? "where date(DateBegin) = '" + ((DateTime)date).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "'" : "";
             return _database.Query<Agenda>("Select * from Agenda " + dateQuery);
         }
 
@@ -135,8 +136,8 @@ namespace Chronos {
         /// whole day.
         /// </summary>
         public List<TimeLogModel> GetTasks(DateTime date) {
-            var queryFrom = date.ToString("yyyy-MM-dd HH:mm:ss");
-            var queryTo = date.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss");
+            var queryFrom = date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            var queryTo = date.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             var query = @"Select 
                                 tm.ID,
                                 tm.StartDate,

@@ -16,6 +16,7 @@ namespace Chronos
 		string _OSName;
 		string _AppVersion;
 		static bool SyncInProgress;
+		static readonly object SyncLock = new object();
 
 		string _AuthToken = string.Empty;
 		public SyncService(IAPIProvider apiProvider, ChronosDatabase db, IPlatformHelper plHelper,IGeneralService service)
@@ -36,11 +37,14 @@ namespace Chronos
 
 			try
 			{
-				if (SyncInProgress)
-					return "";
+				lock (SyncLock)
+				{
+					if (SyncInProgress)
+						return "";
+					SyncInProgress = true;
+				}
 
 				FillToken();
-				SyncInProgress = true;
 				var syncA = SendActivities();
 				SendActivityMediaAsync();
 
@@ -93,10 +97,12 @@ namespace Chronos
 
 				info.Language = CurrentLanguage;
 
-				SyncUsers();
+				var error = SyncUsers();
+				info.Succeeded = error == string.Empty;
+				info.Message = error;
 				_db.Insert(info);
 
-				return "";
+				return error;
 			}
 			catch (Exception ex)
 			{
@@ -110,11 +116,14 @@ namespace Chronos
 		{
 			try
 			{
-				if (SyncInProgress)
-					return "";
+				lock (SyncLock)
+				{
+					if (SyncInProgress)
+						return "";
+					SyncInProgress = true;
+				}
 
 				FillToken();
-				SyncInProgress = true;
 				var syncA = SendActivities();
 				SendActivityMediaAsync();
 
@@ -156,7 +165,7 @@ namespace Chronos
 
 
 			var task = _apiProvider.Post<BaseResponse>(response);
-			return true;
+			return task != null && task.Success;
 		}
 		public bool FillAndRegisterFCMToken(bool remove = false)
 		{
@@ -216,7 +225,7 @@ namespace Chronos
 				url += "&language=" + CurrentLanguage.ToString();
 				var last = _db.Query<SyncModel>($"Select * from SyncModel where Succeeded=1 and IsContentSync=1 and Language={(int)CurrentLanguage} order by Id desc limit 1").FirstOrDefault();
 				if (last != null)
-					url += "&timestamp=" + last.SycnDate.ToString("yyyy-MM-dd");
+					url += "&timestamp=" + last.SycnDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 				var response = _apiProvider.Post<ContentResponse>(url);
 				if (response != null && response.Success)
 				{
@@ -465,7 +474,7 @@ namespace Chronos
 					if (filecontent != null && filecontent.Length > 0)
 					{
 						var response = _apiProvider.Upload<GetActivityMediaResponse>(rurl, filecontent);
-						if (response.Success)
+						if (response != null && response.Success)
 						{
 							_plHelper.RemoveFileAtPath(item.ImageLocalPath);
 							_db.Delete(item);
@@ -686,7 +695,7 @@ namespace Chronos
 			{
 				url += "&Note=" + System.Net.WebUtility.UrlEncode(item.Note);
 			}
-			if (item.LongitudeBegin != 0 && item.LongitudeBegin != 0)
+			if (item.LatitudeBegin != 0 && item.LongitudeBegin != 0)
 			{
 				url += string.Format("&latitudeBegin={0}&longitudeBegin={1}", item.LatitudeBegin, item.LongitudeBegin);
 			}

@@ -104,8 +104,9 @@ namespace Chronos
         }
 
         /// <summary>
-        /// Uploads at once if any id is known; otherwise the photo is queued. Returns null on
-        /// success or the exception message on failure.
+        /// Uploads at once if the server id is known, keeps the photo on the device for the next
+        /// sync if only the local id is; otherwise the photo is queued. Returns null on success or
+        /// the exception message on failure.
         /// </summary>
         public string UploadImage(byte[] imagecontent, int? externalID = null, int? taskLocalID = null)
         {
@@ -141,18 +142,19 @@ namespace Chronos
 
 
         /// <summary>
-        /// A failed upload is saved to local storage to be sent later.
+        /// A photo whose activity has no server id yet, or whose upload fails, is saved to local
+        /// storage to be sent later.
         /// </summary>
         private void SendAndActivityMedia(byte[] imagecontent, DateTime createDate, int? externalID = null, int? activityId = null)
         {
-            var response = _syncService.SendActivityMediaAsync(imagecontent,
+            var response = (externalID ?? Task.ExternalID) > 0 ? _syncService.SendActivityMediaAsync(imagecontent,
                        externalID ?? Task.ExternalID,
-                       createDate);
-            if (response.Success && response.ActivityMedia != null)
+                       createDate) : null;
+            if (response != null && response.Success && response.ActivityMedia != null)
             {
                 _service.SaveActivityMedia(response.ActivityMedia);
             }
-            if (!response.Success)
+            if (response == null || !response.Success)
             {
                 SaveImageInLocalStorage(imagecontent, externalID, activityId);
 

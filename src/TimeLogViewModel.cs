@@ -71,9 +71,9 @@ namespace Chronos {
             try {
                 if (Model != null &&  Model.ExternalID != 0) {
                     var resp =_syncService.SendActivityMediaAsync(imagecontent, Model.ExternalID, DateTime.Now);
-                    if (resp.Success && resp.ActivityMedia != null) {
+                    if (resp != null && resp.Success && resp.ActivityMedia != null) {
                         _service.SaveActivityMedia(resp.ActivityMedia);
-                    } else if (!resp.Success) {
+                    } else if (resp == null || !resp.Success) {
                         SaveImageInLocalStorage(imagecontent, Model.ExternalID, Model.ID);
                     }
                 } else {

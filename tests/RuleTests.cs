@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
 using Xunit;
 
 namespace Chronos.Tests
@@ -38,12 +43,40 @@ namespace Chronos.Tests
         }
 
         [Fact]
+        public void DatesReadTheSameOnAThaiCalendarDevice()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                Assert.Equal("05.03.2026 13:30:00", Day.AddHours(13.5).ToUtcDateString(null));
+                using (var s = new Stage())
+                {
+                    s.Service.SaveTask(new TimeLogModel { StartDate = Day.AddHours(8), EndDate = Day.AddHours(9) });
+                    s.App.Database.Insert(Entry(8, 9));
+                    Assert.Single(s.Service.GetTasks(Day));
+                    Assert.Single(s.Service.GetAgendas(Day));
+                    Assert.True(s.Sync().SyncContent());
+                    Assert.True(s.Sync().SyncContent());
+                    Assert.EndsWith("&timestamp=" + DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), s.Server.Calls.Last());
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void OverlappingAgendasAreSetSideBySide()
         {
             var lone = new List<Agenda> { Entry(8, 9), Entry(10, 11) };
             Assert.Equal(new[] { 8, 10 }, lone.GetOverlappingGroups().Keys);
             lone.SetOverlappingStatus();
             Assert.All(lone, a => Assert.Equal(Overlapping.None, a.Overlapping));
+
+            var sameHour = new List<Agenda> { Entry(8, 8.5), Entry(8.5, 9) };
+            Assert.Equal(sameHour, sameHour.GetOverlappingGroups()[8]);
 
             var sameStart = new List<Agenda> { Entry(8, 10), Entry(8, 9) };
             Assert.Equal(sameStart, sameStart.GetOverlappingGroups()[8]);
@@ -127,6 +160,31 @@ namespace Chronos.Tests
                 s.Service.SaveMessage(unsent);
                 s.Sync().SyncMessages(out _);
                 Assert.Equal(0, s.Service.GetMessages().Single(m => m.ID == unsent.ID).ExternalID);
+            }
+        }
+
+        [Fact]
+        public void AGatewayTimeoutKeepsPhotosForTheNextSync()
+        {
+            using (var s = new Stage())
+            {
+                var timer = new TimeLogViewModel(s.Service, s.Sync(), s.Device);
+                timer.Model = new TimeLogModel { JobID = 100, TaskID = 1, StartDate = DateTime.Now.AddHours(-1), EndDate = DateTime.Now };
+                var id = timer.SaveModel();
+                timer.FillModel(id);
+                var gateway = WebApplication.Create();
+                gateway.Urls.Add("http://127.0.0.1:0");
+                gateway.Run(context => { context.Response.StatusCode = 504; return Task.CompletedTask; });
+                gateway.StartAsync().Wait();
+                ((WebProxy)HttpClient.DefaultProxy).Address = new Uri(gateway.Urls.First());
+
+                Assert.Null(timer.UploadImage(Stage.Photo));
+                var details = new TaskDetailsViewModel(s.Service, s.Sync(), s.Device);
+                Assert.True(details.GetTask(id));
+                Assert.Null(details.UploadImage(Stage.Photo, details.Task.ExternalID, id));
+                s.Sync().SendActivityMediaAsync();
+                Assert.Equal(2, s.App.Database.Table<ActivityMedia>().Count(m => !m.IsSynced));
+                gateway.StopAsync().Wait();
             }
         }
     }
