@@ -478,12 +478,9 @@ namespace Chronos
 						{
 							_plHelper.RemoveFileAtPath(item.ImageLocalPath);
 							_db.Delete(item);
-							if (response != null)
+							foreach (var photo in response.ActivityMedia)
 							{
-								foreach (var photo in response.ActivityMedia)
-								{
-									_db.InsertOrReplace(ActivityMedia.FromDao(photo));
-								}
+								_db.InsertOrReplace(ActivityMedia.FromDao(photo));
 							}
 						}
 					}
