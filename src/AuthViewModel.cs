@@ -6,12 +6,12 @@ namespace Chronos
     public class AuthViewModel: BaseViewModel
     {
 		private IAuthService _authService;
-		private ISyncService _synnService;
-        public AuthViewModel(IAuthService service,IGeneralService genService,ISyncService synnService)
+		private ISyncService _syncService;
+        public AuthViewModel(IAuthService service,IGeneralService genService,ISyncService syncService)
         {
 			_authService = service;
 			_service = genService;
-			_synnService = synnService;
+			_syncService = syncService;
 
 			Keys=string.Join(",","'not_valid_id'","'not_valid_code'","'verify_id'","'next'","'verify_code'",
                 "'done'","'sync_error'","'sync'");
@@ -34,7 +34,7 @@ namespace Chronos
              * и в токенах которые возвращаются с сервера нет этого токена*/
             if (!string.IsNullOrEmpty(token) && !firebaseToken.Contains(token))
             {
-                _synnService.RegisterFCMToken(token, false);
+                _syncService.RegisterFCMToken(token, false);
             }
                 return true;
         }
@@ -43,7 +43,7 @@ namespace Chronos
 
         public void LogOut()
         {
-            _synnService.FillAndRegisterFCMToken(true);
+            _syncService.FillAndRegisterFCMToken(true);
             _authService.LogOut();
         }
     }

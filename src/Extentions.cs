@@ -43,9 +43,9 @@ namespace  Chronos
             return list == null || (list != null && list.Count() == 0);
         }
 
-        public static bool IsNull(this string list)
+        public static bool IsNull(this string text)
         {
-            return string.IsNullOrEmpty(list) || string.IsNullOrWhiteSpace(list);
+            return string.IsNullOrEmpty(text) || string.IsNullOrWhiteSpace(text);
         }
 
         public static Chronos.TaskType ToEnum(this string type)

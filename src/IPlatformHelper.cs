@@ -16,7 +16,7 @@ namespace Chronos
         /// <summary>
         /// Saves image bytes under the given file name.
         /// </summary>
-        SaveLocalImageResponse SaveImageToLocalStorage(byte[] date, string imageName);
+        SaveLocalImageResponse SaveImageToLocalStorage(byte[] data, string imageName);
 
         byte[] GetImageData(string imageName);
 

@@ -31,7 +31,7 @@ namespace Chronos
         /// Runs synchronously despite its name; a result with Success false makes the caller store
         /// the photo locally.
         /// </summary>
-        GetActivityMediaResponse SendActivityMediaAsync(byte[] filecontent, int activityID, System.DateTime uploaDate);
+        GetActivityMediaResponse SendActivityMediaAsync(byte[] filecontent, int activityID, System.DateTime uploadDate);
 
         GetActivityMediaResponse SendActivityMediaAsync();
     }

@@ -76,12 +76,12 @@ namespace Chronos
 
         public List<Message> GetMessages()
         {
-            return GoupByDate(_service.GetMessages());
+            return GroupByDate(_service.GetMessages());
         }
 
         public List<Message> GetMessagesForAdmin(int userId)
         {
-            return GoupByDate(_syncService.GetMessagesForAdmin(userId));
+            return GroupByDate(_syncService.GetMessagesForAdmin(userId));
         }
 
         public List<ContactUser> Getusers()
@@ -107,7 +107,7 @@ namespace Chronos
         /// Sorts the days in ascending order. The order of messages inside a day is the order of
         /// the input. Ids must be unique, because Find returns the first match.
         /// </summary>
-        private List<Message> GoupByDate(List<Message> messages)
+        private List<Message> GroupByDate(List<Message> messages)
         {
             var myList = new List<Message>();
             foreach (var item in (from message in messages

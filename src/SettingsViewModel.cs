@@ -35,23 +35,23 @@ namespace Chronos
 
         public List<LocationConfigModel> GetConfigData()
         {
-            List<LocationConfigModel> languages = new List<LocationConfigModel>();
+            List<LocationConfigModel> items = new List<LocationConfigModel>();
             // A missing config counts as location off, so the "no" entry is marked current.
             var location = _systemConfig != null && _systemConfig.Value == 1;
 
-            languages.Add(new LocationConfigModel
+            items.Add(new LocationConfigModel
             {
                 Label = ConfigSelectorItems[0],
                 IsCurrent = !location
             });
 
-            languages.Add(new LocationConfigModel
+            items.Add(new LocationConfigModel
             {
                 Label = ConfigSelectorItems[1],
                 IsCurrent = location
             });
 
-            return languages;
+            return items;
         }
 
         public string[] ConfigSelectorItems;

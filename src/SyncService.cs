@@ -147,11 +147,11 @@ namespace Chronos
 			FillToken();
 			if (string.IsNullOrEmpty(_AuthToken))
 				return false;
-			var response = GetUrlWithTokenAndVersion("http://svc.example/tau/sendToken.asp");
-			response += "&tokenFCM=" + token;
+			var url = GetUrlWithTokenAndVersion("http://svc.example/tau/sendToken.asp");
+			url += "&tokenFCM=" + token;
 			if (remove)
 			{
-				response += "&action=remove";
+				url += "&action=remove";
 				_db.Execute("Delete from FCMConfig");
 			}
 			else
@@ -164,8 +164,8 @@ namespace Chronos
 			}
 
 
-			var task = _apiProvider.Post<BaseResponse>(response);
-			return task != null && task.Success;
+			var response = _apiProvider.Post<BaseResponse>(url);
+			return response != null && response.Success;
 		}
 		public bool FillAndRegisterFCMToken(bool remove = false)
 		{
@@ -492,10 +492,10 @@ namespace Chronos
 			return null;
 		}
 
-		GetActivityMediaResponse ISyncService.SendActivityMediaAsync(byte[] filecontent, int activityID, DateTime uploaDate)
+		GetActivityMediaResponse ISyncService.SendActivityMediaAsync(byte[] filecontent, int activityID, DateTime uploadDate)
 		{
 			var rurl = GetUrlWithTokenAndVersion("http://svc.example/tau/sendActivityMedia.asp")
-				+ "&activityID=" + activityID + "&timeStamp=" + uploaDate.ToUtcDateString(_plHelper);
+				+ "&activityID=" + activityID + "&timeStamp=" + uploadDate.ToUtcDateString(_plHelper);
 			return _apiProvider.Upload<GetActivityMediaResponse>(rurl, filecontent);
 		}
 

@@ -48,10 +48,10 @@ namespace Chronos.Stubs
             return TimeZoneInfo.ConvertTime(date, WestEurope, TimeZoneInfo.Local);
         }
 
-        public SaveLocalImageResponse SaveImageToLocalStorage(byte[] date, string imageName)
+        public SaveLocalImageResponse SaveImageToLocalStorage(byte[] data, string imageName)
         {
             var path = Path.Combine(_folder, imageName);
-            File.WriteAllBytes(path, date);
+            File.WriteAllBytes(path, data);
             return new SaveLocalImageResponse { Success = true, LocalPath = path };
         }
 
