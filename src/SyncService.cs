@@ -320,39 +320,39 @@ namespace Chronos
 				var existingLogs = _db.Query<TimeLogModel>("select * from TimeLogModel");
 				if (response != null && response.Success)
 				{
-					var inserted = response.Activity.GroupJoin(existingLogs, t => t.ActivityID, l => l.ExternalID, (t, joined) => new { t, joined }).SelectMany(c => c.joined.DefaultIfEmpty(), (c, logs) => new { c, logs }).Where(c => c.logs == null || (c.logs != null && !c.logs.EndDate.HasValue)).Select(c => new TimeLogModel
+					var inserted = response.Activity.GroupJoin(existingLogs, t => t.ActivityID, l => l.ExternalID, (t, joined) => new { t, joined }).SelectMany(c => c.joined.DefaultIfEmpty(), (c, log) => new { activity = c.t, log }).Where(c => c.log == null || (c.log != null && !c.log.EndDate.HasValue)).Select(c => new TimeLogModel
 					{
-						ID = c.logs != null ? c.logs.ID : -1,
-						JobID = c.c.t.JobID,
-						StartDate = c.c.t.DateBegin.ToLocalDate(_plHelper),
-						EndDate = !string.IsNullOrEmpty(c.c.t.DateEnd) ? c.c.t.DateEnd.ToLocalDate(_plHelper) : (DateTime?)null,
-						LockStatus = (LockStatus)c.c.t.LockStatus,
-						TaskID = c.c.t.TaskID,
-						DurationInMilliseconds = (decimal)(string.IsNullOrEmpty(c.c.t.DateEnd) ? 0 : (c.c.t.DateEnd.ToLocalDate(_plHelper) - c.c.t.DateBegin.ToLocalDate(_plHelper)).TotalMilliseconds),
-						Note = c.c.t.Note,
-						JobDescription = c.c.t.JobDescription,
-						TaskDescription = c.c.t.TaskDescription,
+						ID = c.log != null ? c.log.ID : -1,
+						JobID = c.activity.JobID,
+						StartDate = c.activity.DateBegin.ToLocalDate(_plHelper),
+						EndDate = !string.IsNullOrEmpty(c.activity.DateEnd) ? c.activity.DateEnd.ToLocalDate(_plHelper) : (DateTime?)null,
+						LockStatus = (LockStatus)c.activity.LockStatus,
+						TaskID = c.activity.TaskID,
+						DurationInMilliseconds = (decimal)(string.IsNullOrEmpty(c.activity.DateEnd) ? 0 : (c.activity.DateEnd.ToLocalDate(_plHelper) - c.activity.DateBegin.ToLocalDate(_plHelper)).TotalMilliseconds),
+						Note = c.activity.Note,
+						JobDescription = c.activity.JobDescription,
+						TaskDescription = c.activity.TaskDescription,
 						IsSynced = true,
-						ExternalID = c.c.t.ActivityID,
-						LatitudeBegin = c.c.t.LatitudeBegin,
-						LongitudeBegin = c.c.t.LongitudeBegin
+						ExternalID = c.activity.ActivityID,
+						LatitudeBegin = c.activity.LatitudeBegin,
+						LongitudeBegin = c.activity.LongitudeBegin
 					});
-					var updated = response.Activity.GroupJoin(existingLogs, t => t.ActivityID, l => l.ExternalID, (t, joined) => new { t, joined }).SelectMany(c => c.joined.DefaultIfEmpty(), (c, logs) => new { c, logs }).Where(c => c.logs != null && c.logs.EndDate.HasValue).Select(c => new TimeLogModel
+					var updated = response.Activity.GroupJoin(existingLogs, t => t.ActivityID, l => l.ExternalID, (t, joined) => new { t, joined }).SelectMany(c => c.joined.DefaultIfEmpty(), (c, log) => new { activity = c.t, log }).Where(c => c.log != null && c.log.EndDate.HasValue).Select(c => new TimeLogModel
 					{
-						ID = c.logs != null ? c.logs.ID : -1,
-						JobID = c.c.t.JobID,
-						StartDate = c.c.t.DateBegin.ToLocalDate(_plHelper),
-						EndDate = !string.IsNullOrEmpty(c.c.t.DateEnd) ? c.c.t.DateEnd.ToLocalDate(_plHelper) : (DateTime?)null,
-						LockStatus = (LockStatus)c.c.t.LockStatus,
-						TaskID = c.c.t.TaskID,
-						DurationInMilliseconds = (decimal)(string.IsNullOrEmpty(c.c.t.DateEnd) ? 0 : (c.c.t.DateEnd.ToLocalDate(_plHelper) - c.c.t.DateBegin.ToLocalDate(_plHelper)).TotalMilliseconds),
-						Note = c.c.t.Note,
-						JobDescription = c.c.t.JobDescription,
-						TaskDescription = c.c.t.TaskDescription,
+						ID = c.log != null ? c.log.ID : -1,
+						JobID = c.activity.JobID,
+						StartDate = c.activity.DateBegin.ToLocalDate(_plHelper),
+						EndDate = !string.IsNullOrEmpty(c.activity.DateEnd) ? c.activity.DateEnd.ToLocalDate(_plHelper) : (DateTime?)null,
+						LockStatus = (LockStatus)c.activity.LockStatus,
+						TaskID = c.activity.TaskID,
+						DurationInMilliseconds = (decimal)(string.IsNullOrEmpty(c.activity.DateEnd) ? 0 : (c.activity.DateEnd.ToLocalDate(_plHelper) - c.activity.DateBegin.ToLocalDate(_plHelper)).TotalMilliseconds),
+						Note = c.activity.Note,
+						JobDescription = c.activity.JobDescription,
+						TaskDescription = c.activity.TaskDescription,
 						IsSynced = true,
-						ExternalID = c.c.t.ActivityID,
-						LatitudeBegin = c.c.t.LatitudeBegin > 0 ? c.c.t.LatitudeBegin : c.logs.LatitudeBegin,
-						LongitudeBegin = c.c.t.LongitudeBegin > 0 ? c.c.t.LongitudeBegin : c.logs.LongitudeBegin
+						ExternalID = c.activity.ActivityID,
+						LatitudeBegin = c.activity.LatitudeBegin > 0 ? c.activity.LatitudeBegin : c.log.LatitudeBegin,
+						LongitudeBegin = c.activity.LongitudeBegin > 0 ? c.activity.LongitudeBegin : c.log.LongitudeBegin
 					});
 					foreach (var item in inserted.Where(x => x.ID > 0))
 					{
