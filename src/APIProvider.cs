@@ -69,8 +69,7 @@ namespace Chronos
 
 
 
-                    HttpContent content = null;
-                    content = new StringContent(body, Encoding.UTF8, "application/json");
+                    HttpContent content = new StringContent(body, Encoding.UTF8, "application/json");
                     HttpResponseMessage response = null;
                     _httpClient.DefaultRequestHeaders.Clear();
                     _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

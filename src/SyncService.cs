@@ -172,8 +172,7 @@ namespace Chronos
 			var fcmConfig = _db.Table<FCMConfig>().FirstOrDefault();
 			if (fcmConfig != null)
 			{
-				var token = fcmConfig.Token;
-				return RegisterFCMToken(token, remove);
+				return RegisterFCMToken(fcmConfig.Token, remove);
 			}
 			return false;
 		}
@@ -502,8 +501,7 @@ namespace Chronos
 		public SendActivityReponse SendLocation(LocationDTO location)
 		{
 			var url = GetUrlForLocation(location);
-			var response = _apiProvider.Post<SendActivityReponse>(url);
-			return response;
+			return _apiProvider.Post<SendActivityReponse>(url);
 		}
 
 		public string SyncUsers()
@@ -722,9 +720,8 @@ namespace Chronos
 
 		private string GetUrlForLocation(LocationDTO location)
 		{
-			string url = GetUrlWithTokenAndVersion("http://svc.example/tau/sendLocation.asp")
+			return GetUrlWithTokenAndVersion("http://svc.example/tau/sendLocation.asp")
 				+ $"&TimeStamp={location.TimeStamp}&Latitude={location.Latitude}&Longitude={location.Longitude}";
-			return url;
 		}
 
 	}

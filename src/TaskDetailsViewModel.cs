@@ -63,13 +63,11 @@ namespace Chronos
 
         public TimeLogModel GetSingleJob()
         {
-            var job = _service.GetSingleJob();
-            return job;
+            return _service.GetSingleJob();
         }
         public Job GetSingleTask(int jobId)
         {
-            var task = _service.GetSingleTask(jobId);
-            return task;
+            return _service.GetSingleTask(jobId);
         }
 
         public bool GetTask(int id)
@@ -110,7 +108,6 @@ namespace Chronos
         /// </summary>
         public string UploadImage(byte[] imagecontent, int? externalID = null, int? taskLocalID = null)
         {
-            string response = null;
             try
             {
                 if ((externalID != null && externalID > 0)
@@ -124,7 +121,7 @@ namespace Chronos
                     imagesToUpload.Add(new ImageToUploadModel { Data = imagecontent, CreateDate = DateTime.Now });
                 }
                 FillTaskMedia(externalID ?? Task.ExternalID, taskLocalID ?? Task.ID);
-                return response;
+                return null;
             }
             catch (Exception ex)
             {

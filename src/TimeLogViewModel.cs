@@ -67,7 +67,6 @@ namespace Chronos {
         /// whose upload fails, are kept on the device for later sync.
         /// </summary>
         public string UploadImage(byte[] imagecontent) {
-            string err = null;
             try {
                 if (Model != null &&  Model.ExternalID != 0) {
                     var resp =_syncService.SendActivityMediaAsync(imagecontent, Model.ExternalID, DateTime.Now);
@@ -85,7 +84,7 @@ namespace Chronos {
             } catch (Exception ex) {
                 return ex.Message;
             }
-            return err;
+            return null;
         }
 
         /// <summary>
